@@ -1,0 +1,6 @@
+using MediatR;
+
+namespace Bridge.Handlers.Clipboard {
+    internal sealed class GetClipboardType : IRequest<string> {
+    }
+}

@@ -1,0 +1,9 @@
+using MediatR;
+
+namespace Bridge.Handlers.Printers {
+    internal sealed class PrintWord : IRequest<PrintWordResult> {
+        public string? File { get; set; }
+        public int Print { get; set; }
+        public string? Printer { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+using MediatR;
+
+namespace Bridge.Handlers.Printers {
+    internal sealed class ShowPrinterProperties : IRequest<Unit> {
+        public string? PrinterName { get; set; }
+    }
+}
