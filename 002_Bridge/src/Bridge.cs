@@ -44,17 +44,18 @@ namespace Bridge
             while (input.CanRead && (length = await input.ReadAsync(buffer.AsMemory(0, buffer.Length), cancellationToken)) > 0 && !cancellationToken.IsCancellationRequested)
             {
                 var contentBuilder = new StringBuilder();
+                var messageLength = length;
 
                 contentBuilder.Append(ReadContent(buffer, length));
                 // A full buffer means more bytes may follow, so keep reading until a shorter read.
                 while (length == buffer.Length)
                 {
                     length = await input.ReadAsync(buffer.AsMemory(0, buffer.Length), cancellationToken);
+                    messageLength += length;
                     contentBuilder.Append(ReadContent(buffer, length));
                 }
 
-                // This logs only the length of the last read, not the total message size.
-                _logger.Information("Read {Length} bytes from the input", length);
+                _logger.Information("Read {Length} bytes from the input", messageLength);
 
                 var stopwatch = Stopwatch.StartNew();
 

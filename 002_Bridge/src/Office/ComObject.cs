@@ -35,7 +35,7 @@ namespace Bridge.Office
             }
         }
 
-        public static object InvokeMethod(object com, string method, object[] parameters = null)
+        public static object InvokeMethod(object com, string method, params object[] parameters)
         {
             try
             {

@@ -21,8 +21,8 @@ internal sealed class PrintPdfHandler : MediatR.IRequestHandler<PrintPdf, PrintP
                 return PrintPdfResult.Error("Er is geen bestand mee gegeven om af te drukken als een PDF");
             }
 
-            await using var file = File.OpenRead(request.File);
-            await using var stream = new MemoryStream();
+            using var file = File.OpenRead(request.File);
+            using var stream = new MemoryStream();
             await file.CopyToAsync(stream, ct);
             file.Seek(0, SeekOrigin.Begin);
 
