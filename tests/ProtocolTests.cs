@@ -1,3 +1,4 @@
+using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -15,11 +16,17 @@ public sealed class ProtocolTests
         Assert.Equal("null", Wire.Send("{\"handler\":\"Decrypt\"}"));
         Assert.Contains("System.Exception: The request value was not set.", Wire.Log());
 
-        // A message longer than one read is read whole, and logged with its whole length.
-        var value = new string('x', 30000);
-        var request = $"{{\"handler\":\"Encrypt\",\"data\":{{\"password\":\"secret\",\"value\":\"{value}\"}}}}";
+        // Input that is no request answers {} and the bridge goes on listening.
+        Assert.Equal("{}", Wire.Send("this is not json"));
+        Assert.Contains("The input could not be read as a request", Wire.Log());
+
+        // A message longer than one read is read whole, also where a read of 10240 bytes cuts a
+        // character in two, and logged with its whole length.
+        var prefix = "{\"handler\":\"Encrypt\",\"data\":{\"password\":\"secret\",\"value\":\"";
+        var value = new string('x', 10239 - prefix.Length) + new string('é', 10000);
+        var request = $"{prefix}{value}\"}}}}";
         var cipherText = (string)JToken.Parse(Wire.Send(request));
         Assert.Equal(value, (string)Wire.Answer("Decrypt", new { password = "secret", value = cipherText }));
-        Assert.Contains($"Read {request.Length} bytes from the input", Wire.Log());
+        Assert.Contains($"Read {Encoding.UTF8.GetByteCount(request)} bytes from the input", Wire.Log());
     }
 }

@@ -20,6 +20,7 @@ namespace Bridge
     internal sealed class Bridge
     {
         private readonly Encoding _encoding;
+        private readonly Decoder _decoder;
         private readonly IEnumerable<Type> _requestTypes;
         private readonly IMediator _mediator;
         private readonly ILogger _logger;
@@ -30,6 +31,7 @@ namespace Bridge
             _logger = logger;
 
             _encoding = encoding;
+            _decoder = encoding.GetDecoder();
             _requestTypes = GetRequestTypes();
         }
 
@@ -60,7 +62,16 @@ namespace Bridge
                 var stopwatch = Stopwatch.StartNew();
 
                 var content = contentBuilder.ToString();
-                var request = CreateRequest(content);
+                object request = null;
+                try
+                {
+                    request = CreateRequest(content);
+                }
+                catch (JsonException exception)
+                {
+                    // Input that cannot be read as a request answers like an unknown request.
+                    _logger.Error(exception, "The input could not be read as a request");
+                }
 
                 _logger.Information("Starting executing request '{Request}'", request?.GetType().Name);
 
@@ -80,12 +91,15 @@ namespace Bridge
             }
         }
 
+        /// <summary>
+        /// The decoder keeps the first bytes of a character that a read cuts off until the next read.
+        /// </summary>
         private string ReadContent(byte[] buffer, int length)
         {
-            var bytes = new byte[length];
-            Buffer.BlockCopy(buffer, 0, bytes, 0, length);
+            var chars = new char[_decoder.GetCharCount(buffer, 0, length)];
+            _decoder.GetChars(buffer, 0, length, chars, 0);
 
-            return _encoding.GetString(bytes);
+            return new string(chars);
         }
 
         private byte[] CreateContent(object data)
