@@ -60,7 +60,10 @@ public sealed class ScanTests
         var (pages, asked) = Scan($"{Dialog} {Yes}");
 
         Assert.True(asked);
-        AssertSize(1267, 1642, Assert.Single(pages));
+        var page = Assert.Single(pages);
+        AssertSize(1267, 1642, page);
+        // The page is saved as the JPEG that its name says.
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(page).Take(2));
     }
 
     [Fact]

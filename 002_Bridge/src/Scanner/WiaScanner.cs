@@ -12,7 +12,7 @@ namespace Bridge.Scanner
 {
     internal sealed partial class WiaScanner : IWiaScanner
     {
-        private const string FormatId = "{b96b3cab-0728-11d3-9d7b-0000f81ef32e}";
+        private const string FormatId = "{b96b3cae-0728-11d3-9d7b-0000f81ef32e}";
 
         private readonly ILogger _logger;
 
