@@ -19,11 +19,12 @@ internal sealed class PrintExcelHandler : MediatR.IRequestHandler<PrintExcel, Pr
     }
 
     private PrintExcelResult Print(PrintExcel request, CancellationToken cancellationToken) {
+        if (!Excel.Open()) {
+            return PrintExcelResult.Error("Excel kon niet geopend worden of is niet geïnstalleerd, controleer de instellingen");
+        }
+
+        object? oDoc = null;
         try {
-            if (!Excel.Open()) {
-                return PrintExcelResult.Error("Excel kon niet geopend worden of is niet geïnstalleerd, controleer de instellingen");
-            }
-            
             if (request.File == null) {
                 return PrintExcelResult.Error("Er is geen bestand mee gegeven tijdens het printen van een Excel document");
             }
@@ -32,7 +33,7 @@ internal sealed class PrintExcelHandler : MediatR.IRequestHandler<PrintExcel, Pr
                 return PrintExcelResult.Error("Er dient een printer gekozen te zijn bij het juiste sjabloon, zie printer instellingen");
             }
             
-            var oDoc = Excel.Document.Open(request.File);
+            oDoc = Excel.Document.Open(request.File);
             
             if (oDoc == null) {
                 return PrintExcelResult.Error("Excel kon niet geopend worden of is niet geïnstalleerd, controleer de instellingen of print via PDF");
@@ -46,14 +47,6 @@ internal sealed class PrintExcelHandler : MediatR.IRequestHandler<PrintExcel, Pr
                 Excel.Print(request.Print);
             }
             
-            Excel.Document.SetSaved(oDoc, true);
-            Excel.Document.Close(oDoc);
-            ComObject.DisposeObject(ref oDoc);
-
-            if (Excel.Document.Count == 0) {
-                Excel.Quit();
-            }
-
             return PrintExcelResult.Success();
         } catch (InvalidPrinterException e) {
             _logger.Error(e, "The selected printer could not be accessed");
@@ -65,6 +58,17 @@ internal sealed class PrintExcelHandler : MediatR.IRequestHandler<PrintExcel, Pr
             _logger.Error(e, "An error occurred while printing Excel");
             
             return PrintExcelResult.Error("Een onbekende fout is opgetreden tijdens het printen van Excel, neem contact op met de applicatie beheerder");
+        } finally {
+            // Whatever the outcome, the opened document is closed and Excel quits when no document is left open.
+            if (oDoc != null) {
+                Excel.Document.SetSaved(oDoc, true);
+                Excel.Document.Close(oDoc);
+                ComObject.DisposeObject(ref oDoc);
+            }
+
+            if (Excel.Document.Count == 0) {
+                Excel.Quit();
+            }
         }
     }
 }

@@ -18,14 +18,16 @@ namespace Bridge.Handlers.Printers {
         }
         
         private PrintWordResult Print(PrintWord request) {
+            if (!Word.Open()) {
+                return PrintWordResult.Error("Word kan niet geopend worden of is niet geïnstalleerd, controleer je instellingen");
+            }
+
+            object? oDoc = null;
             try {
-                if (!Word.Open()) {
-                    return PrintWordResult.Error("Word kan niet geopend worden of is niet geïnstalleerd, controleer je instellingen");
-                }
                 if (request.File == null) {
                     return PrintWordResult.Error("Er is geen bestand mee gegeven tijdens het printen van een Word document");
                 }
-                var oDoc = Word.Document.Open(request.File);
+                oDoc = Word.Document.Open(request.File);
 
                 if (oDoc == null) {
                     return PrintWordResult.Error("Word kan niet geopend worden of is niet geïnstalleerd, controleer je instellingen of print via PDF");
@@ -38,14 +40,6 @@ namespace Bridge.Handlers.Printers {
                     Word.Print(request.Print, false);
                 }
                 
-                Word.Document.SetSaved(oDoc, true);
-                Word.Document.Close(oDoc);
-                ComObject.DisposeObject(ref oDoc);
-
-                if (Word.Document.Count == 0) {
-                    Word.Quit();
-                }
-
                 return PrintWordResult.Success();
 
             } catch (InvalidPrinterException e) {
@@ -58,6 +52,17 @@ namespace Bridge.Handlers.Printers {
                 _logger.Error(e, "An error occurred while printing Word");
                 
                 return PrintWordResult.Error("Een onbekende fout is opgetreden tijdens het printen van Word, neem contact op met de applicatie beheerder");
+            } finally {
+                // Whatever the outcome, the opened document is closed and Word quits when no document is left open.
+                if (oDoc != null) {
+                    Word.Document.SetSaved(oDoc, true);
+                    Word.Document.Close(oDoc);
+                    ComObject.DisposeObject(ref oDoc);
+                }
+
+                if (Word.Document.Count == 0) {
+                    Word.Quit();
+                }
             }
         }
     }
