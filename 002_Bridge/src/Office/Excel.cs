@@ -165,14 +165,14 @@ internal sealed class Excel
 
         ComObject.InvokeMethod(wrapper, "PrintOut", new object[]
         {
-            false, // From 
+            Missing, // From 
             Missing, // To
-            Missing, // Copies
+            nAmmount, // Copies
             Missing, // Preview
             Missing, // ActivePrinter
             Missing, // PrintToFile 
             Missing, // Collate
-            nAmmount, // PrToFileName
+            Missing, // PrToFileName
             Missing, // IgnorePrintAreas
             Missing,
             Missing,
@@ -443,7 +443,7 @@ internal sealed class Excel
             }
 
             var basic = ComObject.GetProperty(wrapper, "ExcelBasic", null)!;
-            return basic.GetType().InvokeMember("FilePrintSetup",
+            return basic.GetType().InvokeMember(szMember,
                                                 BindingFlags.InvokeMethod,
                                                 null,
                                                 basic,

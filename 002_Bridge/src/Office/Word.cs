@@ -144,7 +144,8 @@ public sealed class Word
         }
         catch (Exception)
         {
-            return null;
+            // Once created, Word is answered even when its events could not be joined.
+            return _mWord;
         }
     }
 
@@ -359,6 +360,7 @@ public sealed class Word
 
                     if ((bool)ComObject.GetProperty(comAddIn, "Connect", null))
                     {
+                        ComObject.DisposeObject(ref comAddIns);
                         return comAddIn;
                     }
 
@@ -381,7 +383,7 @@ public sealed class Word
     {
         try
         {
-            var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\Hybrid SaaS Word Add-In", true);
+            using var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\Hybrid SaaS Word Add-In", true);
 
             if (key is not null)
             {
