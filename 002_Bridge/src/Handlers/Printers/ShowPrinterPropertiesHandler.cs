@@ -16,7 +16,7 @@ namespace Bridge.Handlers.Printers {
             IntPtr hPrinter,
             [MarshalAs(UnmanagedType.LPWStr)] string pDeviceName,
             IntPtr pDevModeOutput,
-            ref IntPtr pDevModeInput,
+            IntPtr pDevModeInput,
             int fMode);
 
         [DllImport("kernel32.dll")]
@@ -39,12 +39,15 @@ namespace Bridge.Handlers.Printers {
         private static void OpenPrinterPropertiesDialog(PrinterSettings printerSettings) {
             var hDevMode = printerSettings.GetHdevmode(printerSettings.DefaultPageSettings);
             var pDevMode = GlobalLock(hDevMode);
-            var sizeNeeded = DocumentProperties(IntPtr.Zero, IntPtr.Zero, printerSettings.PrinterName, pDevMode, ref pDevMode, 0);
+            var sizeNeeded = DocumentProperties(IntPtr.Zero, IntPtr.Zero, printerSettings.PrinterName, pDevMode, pDevMode, 0);
             var devModeData = Marshal.AllocHGlobal(sizeNeeded);
-            DocumentProperties(IntPtr.Zero, IntPtr.Zero, printerSettings.PrinterName, devModeData, ref pDevMode, 14);
+            // 1 (IDOK): the dialog was closed with OK and devModeData holds the chosen settings.
+            var result = DocumentProperties(IntPtr.Zero, IntPtr.Zero, printerSettings.PrinterName, devModeData, pDevMode, 14);
             GlobalUnlock(hDevMode);
-            printerSettings.SetHdevmode(devModeData);
-            printerSettings.DefaultPageSettings.SetHdevmode(devModeData);
+            if (result == 1) {
+                printerSettings.SetHdevmode(devModeData);
+                printerSettings.DefaultPageSettings.SetHdevmode(devModeData);
+            }
             GlobalFree(hDevMode);
             Marshal.FreeHGlobal(devModeData);
         }
