@@ -30,13 +30,13 @@ namespace Bridge.Register
                     case "HKCU":
                         // Removes the root and its separator, for example "HKCU\\Software\\App"
                         // gives "Software\\App".
-                        this.RegistrySubKey = this.RegistrySubKey.Substring(part.Length + 1, this.RegistrySubKey.Length - (part.Length + 1));
+                        this.RegistrySubKey = this.RegistrySubKey.Substring(Math.Min(part.Length + 1, this.RegistrySubKey.Length));
                         this.RegistryKey = Microsoft.Win32.Registry.CurrentUser;
                         break;
 
                     case "HKEY_LOCAL_MACHINE":
                     case "HKLM":
-                        this.RegistrySubKey = this.RegistrySubKey.Substring(part.Length + 1, this.RegistrySubKey.Length - (part.Length + 1));
+                        this.RegistrySubKey = this.RegistrySubKey.Substring(Math.Min(part.Length + 1, this.RegistrySubKey.Length));
                         this.RegistryKey = Microsoft.Win32.Registry.LocalMachine;
                         break;
                 }
@@ -50,9 +50,10 @@ namespace Bridge.Register
             }
 
             // The last segment becomes KeyName and is cut off the sub key, for example
-            // "Software\\App\\Value" gives "Software\\App" and "Value".
-            this.KeyName = parts[parts.Length - 1];
-            this.RegistrySubKey = this.RegistrySubKey.Substring(0, this.RegistrySubKey.Length - this.KeyName.Length - 1);
+            // "Software\\App\\Value" gives "Software\\App" and "Value"; "HKCU\\Value" gives "" and "Value",
+            // and the root alone gives "" and "".
+            this.KeyName = parts.Length > 1 ? parts[parts.Length - 1] : "";
+            this.RegistrySubKey = this.RegistrySubKey.Substring(0, Math.Max(0, this.RegistrySubKey.Length - this.KeyName.Length - 1));
         }
 
         public override string ToString()

@@ -28,7 +28,8 @@ internal sealed class GetRegistryKeyExistsHandler : IRequestHandler<GetRegistryK
                 return Task.FromResult(false);
             }
 
-            return Task.FromResult(key.RegistryKey.OpenSubKey(key.ToString()) is not null);
+            using var subKey = key.RegistryKey.OpenSubKey(key.ToString());
+            return Task.FromResult(subKey is not null);
         }
         catch (Exception)
         {

@@ -12,7 +12,8 @@ internal sealed class GetRegistryRootCurrentUserHandler : IRequestHandler<GetReg
 {
     public Task<string?> Handle(GetRegistryRootCurrentUser request, CancellationToken cancellationToken)
     {
-        var rootKey = Registry.CurrentUser.CreateSubKey("Software\\Hybrid SaaS").ToString();
+        using var subKey = Registry.CurrentUser.CreateSubKey("Software\\Hybrid SaaS");
+        var rootKey = subKey.ToString();
         if (string.IsNullOrEmpty(rootKey))
         {
             return Task.FromResult(default(string));

@@ -32,7 +32,8 @@ internal sealed class GetRegistryValueHandler : IRequestHandler<GetRegistryValue
             {
                 return Task.FromResult(default(object));
             }
-            var val = key.RegistryKey.OpenSubKey(key.RegistrySubKey)?.GetValue(key.KeyName);
+            using var subKey = key.RegistryKey.OpenSubKey(key.RegistrySubKey);
+            var val = subKey?.GetValue(key.KeyName);
             if (val is null)
             {
                 return Task.FromResult(default(object));

@@ -32,7 +32,8 @@ internal sealed class SetRegistryValueHandler : IRequestHandler<SetRegistryValue
             {
                 return Task.FromResult(Unit.Value);
             }
-            key.RegistryKey.CreateSubKey(key.RegistrySubKey).SetValue(key.KeyName, val);
+            using var subKey = key.RegistryKey.CreateSubKey(key.RegistrySubKey);
+            subKey.SetValue(key.KeyName, val);
             return Task.FromResult(Unit.Value);
         }
         catch (Exception)
