@@ -29,7 +29,7 @@ internal sealed class SaveClipboardImageToTempHandler : IRequestHandler<SaveClip
             return null;
         }
 
-        ImageCodecInfo jpegCodec = ImageCodecInfo.GetImageDecoders()
+        ImageCodecInfo jpegCodec = ImageCodecInfo.GetImageEncoders()
                                                  .FirstOrDefault(codec => codec.FormatID == ImageFormat.Jpeg.Guid);
         if (jpegCodec == null)
             return null;

@@ -51,7 +51,8 @@ internal sealed class GetPrinterInfoHandler : IRequestHandler<GetPrinterInfo, Ge
         }
         catch (Exception)
         {
-            return Task.FromResult(default(GetPrinterInfoResult));
+            // The bridge logs the error and answers null, where an unknown printer answers {}.
+            throw;
         }
     }
 }

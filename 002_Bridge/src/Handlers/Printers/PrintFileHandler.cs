@@ -5,11 +5,18 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Serilog;
 
 namespace Bridge.Handlers.Printers {
     internal sealed class PrintFileHandler : MediatR.IRequestHandler<PrintFile, PrintFile.Result> {
         [DllImport("winspool.drv", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern bool SetDefaultPrinter(string name);
+
+        private readonly ILogger _logger;
+
+        public PrintFileHandler(ILogger logger) {
+            _logger = logger;
+        }
 
         public Task<PrintFile.Result> Handle(PrintFile request, CancellationToken cancellationToken) {
             try {
@@ -57,6 +64,8 @@ namespace Bridge.Handlers.Printers {
 
                 return Status(ok, error);
             } catch (Exception e) {
+                _logger.Error(e, "An error occurred while printing a file");
+
                 return Status(false);
             }
         }

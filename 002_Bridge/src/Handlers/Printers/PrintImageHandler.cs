@@ -14,7 +14,8 @@ namespace Bridge.Handlers.Printers {
             try {
                 PrintImage(request.File, request.PrinterName);
             } catch (Exception e) {
-                // Do nothing
+                // The bridge logs the error and answers null, so the caller knows nothing was printed.
+                throw;
             }
             
             return Task.FromResult(Unit.Value);

@@ -22,6 +22,7 @@ internal sealed class PrintImageLabelHandler : MediatR.IRequestHandler<PrintImag
     }
 
     private PrintImageLabelResult Print(PrintImageLabel parameters, CancellationToken cancellationToken) {
+        string? tempImage = null;
         try {
             _logger.Information("Print image label handler executed");
 
@@ -40,7 +41,7 @@ internal sealed class PrintImageLabelHandler : MediatR.IRequestHandler<PrintImag
                         
             foreach (XmlElement fileNode in fileNodes) {
                 var imageData = Convert.FromBase64String(fileNode.InnerText);
-                var tempImage = Path.GetTempFileName();
+                tempImage = Path.GetTempFileName();
                 File.WriteAllBytes(tempImage, imageData);
 
                 using var printDoc = new PrintDocument();
@@ -80,6 +81,11 @@ internal sealed class PrintImageLabelHandler : MediatR.IRequestHandler<PrintImag
             _logger.Error(e, "An error occurred while printing Excel");
             
             return PrintImageLabelResult.Error("Een onbekende fout is opgetreden tijdens het printen van Excel");
+        } finally {
+            // A print that failed leaves its image behind; File.Delete ignores one already deleted.
+            if (tempImage != null) {
+                File.Delete(tempImage);
+            }
         }
     }
 }
