@@ -37,9 +37,9 @@ internal sealed class DecryptHandler : IRequestHandler<Decrypt, string>
         using var aesAlg = new RijndaelManaged();
         aesAlg.Key = keyBytes;
         aesAlg.IV = vectorBytes;
-        using var descriptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
+        using var decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
         using var cipherStream = new MemoryStream(cipherText);
-        using var cryptoStream = new CryptoStream(cipherStream, descriptor, CryptoStreamMode.Read);
+        using var cryptoStream = new CryptoStream(cipherStream, decryptor, CryptoStreamMode.Read);
         using var decryptStream = new StreamReader(cryptoStream);
         return await decryptStream.ReadToEndAsync();
     }

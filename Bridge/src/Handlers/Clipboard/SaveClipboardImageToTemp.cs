@@ -23,8 +23,8 @@ internal sealed class SaveClipboardImageToTempHandler : IRequestHandler<SaveClip
             return null;
         }
 
-        using Image i = System.Windows.Forms.Clipboard.GetImage();
-        if (i == null)
+        using Image image = System.Windows.Forms.Clipboard.GetImage();
+        if (image == null)
         {
             return null;
         }
@@ -34,12 +34,11 @@ internal sealed class SaveClipboardImageToTempHandler : IRequestHandler<SaveClip
         if (jpegCodec == null)
             return null;
 
-        EncoderParameters encoderParams = new EncoderParameters(1);
-        encoderParams.Param[0] = new EncoderParameter(Encoder.Quality, 85L);
-        using EncoderParameters encoderParameters = encoderParams;
+        using EncoderParameters encoderParameters = new EncoderParameters(1);
+        encoderParameters.Param[0] = new EncoderParameter(Encoder.Quality, 85L);
 
         var tempFile = GetTempFile(".jpg");
-        i.Save(tempFile, jpegCodec, encoderParameters);
+        image.Save(tempFile, jpegCodec, encoderParameters);
         return tempFile;
     }
 

@@ -21,8 +21,8 @@ internal sealed class GetCurrentPrinterHandler : IRequestHandler<GetCurrentPrint
     {
         try
         {
-            var doc = new PrinterSettings().PrinterName;
-            return Task.FromResult(doc)!;
+            var printerName = new PrinterSettings().PrinterName;
+            return Task.FromResult(printerName)!;
         }
         catch (Exception e)
         {

@@ -55,7 +55,7 @@ namespace Bridge.Handlers.Printers {
                     error = "Geen programma geinstalleerd voor het afdrukken van bestand: " + request.FileName;
 
                     proc.WaitForExit(2000);
-                } catch (Exception e) {
+                } catch (Exception) {
                     ok = false;
                     error = "Geen programma geinstalleerd voor het afdrukken van bestand: " + request.FileName;
                 }

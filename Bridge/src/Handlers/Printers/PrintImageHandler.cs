@@ -13,7 +13,7 @@ namespace Bridge.Handlers.Printers {
         public Task<Unit> Handle(PrintImage request, CancellationToken cancellationToken) {
             try {
                 PrintImage(request.File, request.PrinterName);
-            } catch (Exception e) {
+            } catch (Exception) {
                 // The bridge logs the error and answers null, so the caller knows nothing was printed.
                 throw;
             }

@@ -50,7 +50,7 @@ internal sealed class PrintImageLabelHandler : MediatR.IRequestHandler<PrintImag
                 PaperSize? size = null;
 
                 if (parameters.PaperKind.HasValue) {
-                    size = printDoc.PrinterSettings.PaperSizes.Cast<PaperSize>().FirstOrDefault(size => (int) size.Kind == parameters.PaperKind.Value);
+                    size = printDoc.PrinterSettings.PaperSizes.Cast<PaperSize>().FirstOrDefault(paperSize => (int) paperSize.Kind == parameters.PaperKind.Value);
                 } 
 
                 printDoc.DefaultPageSettings.PaperSize = size ?? new PaperSize("Custom", parameters.Width, parameters.Height);

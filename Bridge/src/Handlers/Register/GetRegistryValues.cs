@@ -18,18 +18,18 @@ internal sealed class GetRegistryValuesHandler : IRequestHandler<GetRegistryValu
 
     public async Task<Dictionary<string, object?>> Handle(GetRegistryValues request, CancellationToken cancellationToken)
     {
-        var sResult = new Dictionary<string, object?>();
+        var result = new Dictionary<string, object?>();
         if (request.Keys is null)
         {
-            return sResult;
+            return result;
         }
 
         foreach (var key in request.Keys)
         {
             var val = await _mediator.Send(new GetRegistryValue { Key = key }, cancellationToken);
-            sResult[key] = val;
+            result[key] = val;
         }
 
-        return sResult;
+        return result;
     }
 }
