@@ -126,12 +126,12 @@ internal sealed class Excel
             return;
         }
 
-        var nSetAsDefault = bSetAsDefault ? 0 : 1;
+        var nDoNotSetAsDefault = bSetAsDefault ? 0 : 1;
 
         var rgValues = new object[]
         {
             szPrinter,
-            nSetAsDefault
+            nDoNotSetAsDefault
         };
 
         var rgNames = new[]
@@ -154,8 +154,8 @@ internal sealed class Excel
     /// <summary>
     ///     Print Excel document
     /// </summary>
-    /// <param name="nAmmount">Number of copies to print</param>
-    public static void Print(int nAmmount)
+    /// <param name="nAmount">Number of copies to print</param>
+    public static void Print(int nAmount)
     {
         var wrapper = GetExcelApplication(false);
         if (wrapper is null)
@@ -167,7 +167,7 @@ internal sealed class Excel
         {
             Missing, // From 
             Missing, // To
-            nAmmount, // Copies
+            nAmount, // Copies
             Missing, // Preview
             Missing, // ActivePrinter
             Missing, // PrintToFile 
@@ -205,12 +205,12 @@ internal sealed class Excel
         public static object? Open(string szFile)
         {
             // Workaround because otherwise excel might throw an error because of a wrong formatting culture
-            var c = Thread.CurrentThread.CurrentCulture;
+            var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 
             if (GetExcelApplication(false) is null)
             {
-                Thread.CurrentThread.CurrentCulture = c;
+                Thread.CurrentThread.CurrentCulture = culture;
                 return null;
             }
 
@@ -241,7 +241,7 @@ internal sealed class Excel
 
             ComObject.DisposeObject(ref collection);
 
-            Thread.CurrentThread.CurrentCulture = c;
+            Thread.CurrentThread.CurrentCulture = culture;
             return result;
         }
 

@@ -237,12 +237,12 @@ public sealed class Word
             return;
         }
 
-        var nSetAsDefault = bSetAsDefault ? 0 : 1;
+        var nDoNotSetAsDefault = bSetAsDefault ? 0 : 1;
 
         var rgValues = new object[]
         {
             szPrinter,
-            nSetAsDefault
+            nDoNotSetAsDefault
         };
 
         var rgNames = new[]
@@ -265,9 +265,9 @@ public sealed class Word
     /// <summary>
     ///     Print a document
     /// </summary>
-    /// <param name="nAmmount">Amount of copies to print</param>
+    /// <param name="nAmount">Amount of copies to print</param>
     /// <param name="collate"></param>
-    public static void Print(int nAmmount, bool collate = false)
+    public static void Print(int nAmount, bool collate = false)
     {
         var wrapper = GetWordApplication(false);
         if (wrapper is null)
@@ -284,7 +284,7 @@ public sealed class Word
             Missing, // From 
             Missing, // To 
             Missing, // Item
-            nAmmount, // Copies 
+            nAmount, // Copies 
             Missing, // Pages,
             Missing, // PageType 
             Missing, // PrintToFile 
@@ -407,7 +407,7 @@ public sealed class Word
     /// </summary>
     /// <param name="szName">Name of the COM-Addin</param>
     /// <returns>COM-Addin object</returns>
-    public static int CheckAddIn(object szName)
+    public static int CheckAddIn(string szName)
     {
         var result = -1;
 
@@ -430,7 +430,7 @@ public sealed class Word
 
                         // Description = Add In Name
                         if (String.Compare((string)ComObject.GetProperty(addIn, "Description", null),
-                                           (string)szName,
+                                           szName,
                                            StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
                             comAddIn = addIn;
