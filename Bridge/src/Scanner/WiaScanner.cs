@@ -99,10 +99,10 @@ namespace Bridge.Scanner
 
         private Scanner GetScanner(IEnumerable<Scanner> scanners, string deviceId)
         {
-            var device = scanners.FirstOrDefault((x) => x.DeviceId == deviceId);
-            if (device != null)
+            var scanner = scanners.FirstOrDefault((x) => x.DeviceId == deviceId);
+            if (scanner != null)
             {
-                return device;
+                return scanner;
             }
 
             _logger.Warning("No scanner found with id '{DeviceId}'", deviceId);
@@ -110,15 +110,15 @@ namespace Bridge.Scanner
             return null;
         }
 
-        private static double GetWidth(Scanner scanner, double defaultwidth)
+        private static double GetWidth(Scanner scanner, double defaultWidth)
         {
             // A zero width falls back to 11.0, in the same units as the page size.
-            if (defaultwidth == 0.0)
+            if (defaultWidth == 0.0)
             {
-                defaultwidth = 11.0;
+                defaultWidth = 11.0;
             }
 
-            return scanner?.Width ?? defaultwidth;
+            return scanner?.Width ?? defaultWidth;
         }
 
         private static double GetHeight(Scanner scanner, double defaultHeight)
@@ -145,7 +145,7 @@ namespace Bridge.Scanner
             Property feederReady = null;
             Property feederHasPage = null;
 
-            foreach (WIA.Property property in device.Properties)
+            foreach (Property property in device.Properties)
             {
                 if (property.PropertyID == 3087)
                 {
